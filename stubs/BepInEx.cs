@@ -9,24 +9,19 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public string GUID, Name, Version;
+        public string Name;
 
         public BepInPlugin(string guid, string name, string version)
         {
-            GUID = guid;
             Name = name;
-            Version = version;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInProcess : Attribute
     {
-        public string ProcessName;
-
         public BepInProcess(string processName)
         {
-            ProcessName = processName;
         }
     }
 

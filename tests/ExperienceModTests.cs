@@ -121,12 +121,13 @@ public class ExperienceModTests
     }
 
     [Fact]
-    public void Stealth_SkipsFarFriendlyAndUnlisted()
+    public void Stealth_SkipsFarFriendlyAndUnlistedThenTakesFirstMatch()
     {
         Spawn("Lox", 2, x: 60f).gameObject.AddComponent<BaseAI>().m_viewRange = 100f;
         Spawn("Troll", 2, Character.Faction.Players).gameObject.AddComponent<BaseAI>();
         Spawn("Stranger", 2).gameObject.AddComponent<BaseAI>();
         Spawn("Greydwarf", 3).gameObject.AddComponent<BaseAI>();
+        Spawn("Lox", 2).gameObject.AddComponent<BaseAI>();
         Assert.True(BaseAI.InStealthRange(player));
         Assert.Equal(2.2, Raise(Skills.SkillType.Sneak), 3);
     }
