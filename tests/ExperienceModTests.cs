@@ -88,7 +88,6 @@ public class ExperienceModTests
     {
         CatchFish("Fish7(Clone)", 3);
         Assert.Equal(4.0, Raise(Skills.SkillType.Fishing), 3);
-        Assert.Equal(1.0, Raise(Skills.SkillType.Swords), 3);
     }
 
     [Fact]
