@@ -47,11 +47,11 @@ public class ExperienceModTests
         return skill.m_progress;
     }
 
-    private static float CatchFish(string name, int quality)
+    private static void CatchFish(string name, int quality)
     {
         GameObject go = new GameObject(name);
         go.AddComponent<ItemDrop>().m_itemData.m_quality = quality;
-        return go.AddComponent<Fish>().GetStaminaUse();
+        go.AddComponent<Fish>().GetStaminaUse();
     }
 
     [Fact]
