@@ -259,12 +259,10 @@ namespace ValheimDynamicExperience
             private static void Prefix(Fish __instance, ItemDrop ___m_itemDrop)
             {
                 string name = __instance.gameObject.name.Replace("(Clone)", "").Trim();
-                int tier = EnemyTiers.TryGetValue(name, out int t) ? t : 1;
                 // Item quality stands in for level. For example, quality 2 gives a level factor of
                 // 1.5.
-                int level = ___m_itemDrop.m_itemData.m_quality;
-                Enemy.Tier = tier;
-                Enemy.Level = level;
+                Enemy.Level = ___m_itemDrop.m_itemData.m_quality;
+                Enemy.Tier = EnemyTiers.TryGetValue(name, out int tier) ? tier : 1;
             }
         }
 
